@@ -162,11 +162,11 @@ public class MapGenerator : MonoBehaviour
             // check if map is accessible and if not try generation process one more time until it is
             if (!IsFinished && mapPath.Count == 0)
             {
-                IsFinished = true;
                 var res = _map.MapHasPath(out var accessibleTiles);
                 Debug.Log($"Map is {(res ? "accessible" : "not accessible")} with accessible tiles: {accessibleTiles.Count}");
                 if (res)
                 {
+                    IsFinished = true;
                     foreach (var coord in _map.AStarPath())
                     {
                         mapPath.Add(coord.ToPoint3D(mapSize, tilePrefab.localScale.x));

@@ -60,9 +60,11 @@ public class TowerBuildingManager : MonoBehaviour
     public void SelectTowerToBuild(TowerBlueprint tower)
     {
         towerToBuild = tower;
-        // A base must already be selected, and it is deselected once the build attempt finishes.
-        _selectedBase.BuildTower(tower);
+        // A base must already be selected. It is deselected before the build attempt, so that
+        // deselecting does not clear the red tint of a failed build at once.
+        TowerBase selectedBase = _selectedBase;
         DeselectTowerBase();
+        selectedBase.BuildTower(tower);
     }
 
     public TowerBlueprint GetTowerToBuild()

@@ -111,7 +111,8 @@ namespace UnityEngine
             SceneManagement.SceneManager.LoadPending();
         }
 
-        internal static IEnumerable<GameObject> LiveObjects() => Scene.Where(o => o.activeInHierarchy).ToList();
+        /// <summary>The live, active objects of the scene, in the order they were made.</summary>
+        public static IEnumerable<GameObject> LiveObjects() => Scene.Where(o => o.activeInHierarchy).ToList();
 
         private static bool Runs(MonoBehaviour behaviour) => !behaviour.destroyed && behaviour.enabled && behaviour.gameObject.activeInHierarchy;
 
