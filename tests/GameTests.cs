@@ -92,7 +92,7 @@ public class GameTests
 
         Assert.Equal(3, GameManager.LevelSeed);
         Assert.True(map.IsFinished);
-        Assert.Contains(map.startCoord.X, new[] { 0, 9 }.Concat(map.startCoord.Y % 9 == 0 ? Enumerable.Range(0, 10) : new int[0]));
+        Assert.True(map.startCoord.X % 9 == 0 || map.startCoord.Y % 9 == 0);
         Assert.True(map.endCoord.X % 9 == 0 || map.endCoord.Y % 9 == 0);
         Assert.Equal(map.start, map.mapPath[0]);
         Assert.Equal(map.end, map.mapPath[map.mapPath.Count - 1]);
