@@ -153,6 +153,11 @@ public class GameTests
         Assert.StartsWith("Map is not accessible", checks[0]);
         Assert.StartsWith("Map is accessible", checks[checks.Length - 1]);
         Assert.NotNull(Get<MapGenerator>("MapGenerator").transform.Find("Generated Map"));
+
+        // The retry evolves another map, not the same one again.
+        Game(5);
+        Get<MapGenerator>("MapGenerator").obstacleRate = 0.8f;
+        Assert.True(WaitUntil(() => Get<MapGenerator>("MapGenerator").mapPath.Count > 0, 10));
     }
 
     [Fact]
@@ -288,6 +293,10 @@ public class GameTests
         Assert.Equal(1, Count("BuildEffect(Clone)"));
         Assert.Null(Find("BuildPanel"));
 
+        // A single click is forgotten after a second, even with no sheep in range.
+        Wait(0.02);
+        Do("click FarmerTower(Clone)");
+        Wait(1.1);
         Do("click FarmerTower(Clone)");
         Assert.Equal(300, PlayerStats.Money);
         Do("click FarmerTower(Clone)");
@@ -403,12 +412,15 @@ public class GameTests
     [Fact]
     public void GameOverRetriesTheSameMapOrGoesToTheMenu()
     {
+        // A sheep gets through in an earlier game; it is not counted in the next.
+        Game(9);
+        Assert.True(WaitUntil(() => PlayerStats.Money == 450, 4));
         Game(3);
         Assert.True(WaitUntil(() => Find("GameOverPanel") != null, 60));
         Assert.Equal("GAME OVER", Shown("GameOverPanel"));
         Wait(0.02);
         Assert.Equal("Waves survived: 2", Shown("WavesSurvived"));
-        Assert.StartsWith("Creeps survived: ", Shown("SheepSurvived"));
+        Assert.Equal("Creeps survived: 0", Shown("SheepSurvived"));
         var obstacles = Engine.LiveObjects().Where(o => o.name == "Obstacle(Clone)").Select(o => o.transform.position).ToList();
 
         Do("click Retry");
@@ -432,11 +444,12 @@ public class GameTests
     {
         Game(9);
         Get<SpawnSystem>("SpawnSystem").maxWaves = 2;
-        Get<SpawnSystem>("SpawnSystem").timeBetweenWaves = 1f;
+        Get<SpawnSystem>("SpawnSystem").timeBetweenWaves = 0.1f;
 
         Assert.True(WaitUntil(() => Find("LevelCompletePanel") != null, 10));
         Assert.Equal("LEVEL COMPLETE", Shown("LevelCompletePanel"));
         Assert.Equal("2/2", Shown("WaveNumber"));
+        Assert.Equal(0, Count("Sheep(Clone)"));
 
         Do("click Menu");
         Wait(1.1);

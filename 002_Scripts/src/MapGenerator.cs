@@ -73,21 +73,22 @@ public class MapGenerator : MonoBehaviour
     }
 
     /// <summary>
-    /// Rebuilds the random source, map, end points and algorithm; also called again when the
-    /// evolved map has no path.
+    /// Rebuilds the map, end points and algorithm, and the random source unless it has one; also
+    /// called again when the evolved map has no path.
     /// </summary>
     private void InitializeParameters()
     {
         // A fixed seed always wins; otherwise a seed kept from earlier in the run is reused, and
-        // only without one is a new seed made from the tick count.
+        // only without one is a new seed made from the tick count. A retry after a map with no path
+        // goes on with the random source it has, so it evolves another map.
         if (allowSeed)
         {
-            _random = new Random(seed);
+            _random ??= new Random(seed);
         }
         //if other map generations are on a run and allowSeed is false - continue using the same one
         else if (!allowSeed && GameManager.LevelSeed != 0)
         {
-            _random = new Random(GameManager.LevelSeed);
+            _random ??= new Random(GameManager.LevelSeed);
         }
         else
         {
@@ -341,7 +342,7 @@ public class MapGenerator : MonoBehaviour
         for (int i = 0; i < towerBaseNum; i++)
         {
             //put towerBase on the tile
-            Vector3 position = map.ObstacleCoords[_random.Next(map.ObstacleCoords.Count - 1)].ToPoint3D(mapSize, _tileSize);
+            Vector3 position = map.ObstacleCoords[_random.Next(map.ObstacleCoords.Count)].ToPoint3D(mapSize, _tileSize);
             //to that position increase y coordinate by the tower position
             position.y = towerBasePrefab.transform.position.y;
             Transform towerBase = Instantiate(towerBasePrefab, position, Quaternion.identity); 

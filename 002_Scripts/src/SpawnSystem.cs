@@ -43,6 +43,10 @@ public class SpawnSystem : MonoBehaviour
         WaveCountdown = 0f;
         WaveNumber = 0;
         FinalWaves = maxWaves;
+        //reset the number of creeps 
+        _creepsSurvived = 0;
+        _creepsDied = 0;
+        _creepsSurvivedTotal = 0;
     }
 
     // Update is called once per frame
@@ -110,12 +114,9 @@ public class SpawnSystem : MonoBehaviour
         // Wave n spawns n creeps, capped at 10.
         int creepsToSpawn = _waveIndex <= 10 ? _waveIndex : 10;
 
-        //reset the number of creeps 
-        _creepsSurvived = 0;
-        _creepsDied = 0;
-        //number of creeps that the player should survive 
+        //number of creeps that the player should survive over all waves so far
         //(if sheep creep does not use this counter)
-        _creepsShouldSurvive = creepsToSpawn;
+        _creepsShouldSurvive += creepsToSpawn;
 
         for (int i = 0; i < creepsToSpawn; i++)
         {

@@ -53,8 +53,22 @@ public class Tower : MonoBehaviour
 	
 	// Update is called once per frame
 	void Update () {
-	    // With no creep in range the tower idles: the feeding animation stops, and the fire and
-	    // click countdowns are left untouched until a target appears.
+	    // Once the click window runs out, a single stray click is forgotten, so a sell needs two
+	    // clicks within doubleClickReset seconds.
+	    if (_clickCountdown <= 0f)
+	    {
+	        _clickCountdown = doubleClickReset;
+	        _clickedTimes = 0;
+	    }
+
+	    // The window counts down only after a first click has been registered.
+	    if (_clickedTimes > 0)
+	    {
+	        _clickCountdown -= Time.deltaTime;
+	    }
+
+	    // With no creep in range the tower idles: the feeding animation stops, and the fire
+	    // countdown is left untouched until a target appears.
 	    if (target == null)
 	    {
 	        _animator.SetBool("IsFeeding", false);
@@ -86,20 +100,7 @@ public class Tower : MonoBehaviour
 	        _fireCountdown = 1f/fireRate;
 	    }
 
-	    // Once the click window runs out, a single stray click is forgotten, so a sell needs two
-	    // clicks within doubleClickReset seconds.
-	    if (_clickCountdown <= 0f)
-	    {
-	        _clickCountdown = doubleClickReset;
-	        _clickedTimes = 0;
-	    }
-
 	    _fireCountdown -= Time.deltaTime;
-	    // The window counts down only after a first click has been registered.
-	    if (_clickedTimes > 0)
-	    {
-	        _clickCountdown -= Time.deltaTime;
-	    }
 	}
 
 	void UpdateTarget()

@@ -315,7 +315,7 @@ namespace Assets.Scripts
 
                     if (open.Contains(node))
                     {
-                        if (node.G > open.Max(c => c.G))
+                        if (node.G > open.Find(c => c.Equals(node)).G)
                         {
                             continue;
                         }
