@@ -142,7 +142,7 @@ public class Tower : MonoBehaviour
 
     void ThrowFood()
     {
-        GameObject foodGameObject = (GameObject)Instantiate(foodPrefab, feedPoint.position, feedPoint.rotation);
+        GameObject foodGameObject = Instantiate(foodPrefab, feedPoint.position, feedPoint.rotation);
         Food food = foodGameObject.GetComponent<Food>();
 
         if (food != null)

@@ -73,7 +73,7 @@ public class TowerBase : MonoBehaviour
         // Money is taken before the tower is spawned, and nothing is refunded if instantiation
         // fails.
         PlayerStats.Money -= blueprint.cost;
-        GameObject towerObject = (GameObject)Instantiate(blueprint.prefab, GetBuildPosition(), Quaternion.identity);
+        GameObject towerObject = Instantiate(blueprint.prefab, GetBuildPosition(), Quaternion.identity);
         Tower towerScript = towerObject.GetComponent<Tower>();
         // The tower needs this back-reference so its double-click can call SellTower.
         towerScript.SetTowerBase(this);
@@ -81,7 +81,7 @@ public class TowerBase : MonoBehaviour
 
         towerBlueprint = blueprint;
 
-        GameObject effect = (GameObject)Instantiate(_buildManager.buildEffect, GetBuildPosition(), Quaternion.identity);
+        GameObject effect = Instantiate(_buildManager.buildEffect, GetBuildPosition(), Quaternion.identity);
         Destroy(effect, 5f);
 
         _hasTower = true;
@@ -96,7 +96,7 @@ public class TowerBase : MonoBehaviour
         // again.
         PlayerStats.Money += towerBlueprint.GetSellAmount();
 
-        GameObject effect = (GameObject)Instantiate(_buildManager.sellEffect, GetBuildPosition(), Quaternion.identity);
+        GameObject effect = Instantiate(_buildManager.sellEffect, GetBuildPosition(), Quaternion.identity);
         Destroy(effect, 5f);
 
         Destroy(tower);
