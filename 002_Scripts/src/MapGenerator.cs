@@ -125,10 +125,10 @@ public class MapGenerator : MonoBehaviour
         }
         
         _map.StartCoord = startCoord;
-        start = startCoord.ToPoint3D(mapSize, tilePrefab.localScale.x);
+        start = startCoord.ToPoint3D(mapSize, _tileSize);
 
         _map.EndCoord = endCoord;
-        end = endCoord.ToPoint3D(mapSize, tilePrefab.localScale.x);
+        end = endCoord.ToPoint3D(mapSize, _tileSize);
 
         // One boolean gene per tile marks whether that tile is an obstacle.
         _ga = new GeneticAlgorithm<bool>(
@@ -170,7 +170,7 @@ public class MapGenerator : MonoBehaviour
                     IsFinished = true;
                     foreach (var coord in _map.AStarPath())
                     {
-                        mapPath.Add(coord.ToPoint3D(mapSize, tilePrefab.localScale.x));
+                        mapPath.Add(coord.ToPoint3D(mapSize, _tileSize));
                     }
 
                     _map.Path = mapPath;
@@ -271,21 +271,20 @@ public class MapGenerator : MonoBehaviour
         Transform towerBaseHolder = new GameObject(towerBaseHolderName).transform;
         towerBaseHolder.parent = mapHolder;
 
-        // The outer loop walks rows by map height and the inner one columns by width; Coord X is
-        // the column.
-        for (int x = 0; x < mapSize.y; x++)
+        // The outer loop walks rows by map height and the inner one columns by width.
+        for (int y = 0; y < mapSize.y; y++)
         {
-            for (int y = 0; y < mapSize.x; y++)
+            for (int x = 0; x < mapSize.x; x++)
             {
-                Vector3 tilePosition = CoordToPosition(y, x);
+                Vector3 tilePosition = CoordToPosition(x, y);
                 
                 Transform newTile;
 
-                if (y == startCoord.X && x == startCoord.Y)
+                if (x == startCoord.X && y == startCoord.Y)
                 {
                     newTile = Instantiate(startTilePrefab, tilePosition, startTilePrefab.rotation);
                 }
-                else if (y == endCoord.X && x == endCoord.Y)
+                else if (x == endCoord.X && y == endCoord.Y)
                 {
                     newTile = Instantiate(endTilePrefab, tilePosition, endTilePrefab.rotation);
                     if (map.Path != null && map.Path.Count > 0)
@@ -301,15 +300,15 @@ public class MapGenerator : MonoBehaviour
                 else
                 {
                     // check if tile is on path
-                    if (IsTileOnPath(map.Path, new Coord(y, x, false)))
+                    if (IsTileOnPath(map.Path, new Coord(x, y, false)))
                     {
                         newTile = Instantiate(pathTilePrefab, tilePosition, pathTilePrefab.rotation);
-                        newTile.name = $"PathTile_{y}.{x}";
+                        newTile.name = $"PathTile_{x}.{y}";
                     }
                     else
                     {
                         newTile = Instantiate(tilePrefab, tilePosition, tilePrefab.rotation);
-                        newTile.name = $"Tile_{y}.{x}";
+                        newTile.name = $"Tile_{x}.{y}";
                     }
                 }
                 
@@ -374,10 +373,10 @@ public class MapGenerator : MonoBehaviour
             borderCoords.Remove(notToPick);
         }
         
-        Coord startPoint = borderCoords[_random.Next(0, borderCoords.Count)];
-        startPoint.IsObstacle = false;
+        Coord outerCoord = borderCoords[_random.Next(0, borderCoords.Count)];
+        outerCoord.IsObstacle = false;
 
-        return startPoint;
+        return outerCoord;
     }
     
     /// <summary>
