@@ -42,7 +42,7 @@ namespace Assets.Scripts
         private readonly System.Random _random;
 
 
-        public Map(System.Random random, Vector2 mapSize, float tileSize, Coord startCoord, Coord endCoord, List<bool> obstacleCoords)
+        public Map(System.Random random, Vector2 mapSize, float tileSize, Coord startCoord, Coord endCoord, List<bool> obstacleFlags)
         {
             _random = random;
             MapSize = mapSize;
@@ -56,9 +56,9 @@ namespace Assets.Scripts
             Initialize();
 
             // An empty gene list leaves every tile open.
-            if (obstacleCoords.Count != 0)
+            if (obstacleFlags.Count != 0)
             {
-                SetObstacles(obstacleCoords);
+                SetObstacles(obstacleFlags);
             }
         }
         
@@ -82,15 +82,15 @@ namespace Assets.Scripts
             }
         }
         
-        public void SetObstacles(List<bool> obstacleCoords)
+        public void SetObstacles(List<bool> obstacleFlags)
         {
             // There must be one flag per tile, in row-major order: index = y * width + x.
-            if (AllTileCoords.Count != obstacleCoords.Count)
+            if (AllTileCoords.Count != obstacleFlags.Count)
                 throw new NotSupportedException("Incorrect obstacle list size!");
 
             for (int i = 0; i < AllTileCoords.Count; i++)
             {
-                AllTileCoords[i].IsObstacle = obstacleCoords[i];
+                AllTileCoords[i].IsObstacle = obstacleFlags[i];
             }
 
             if (_obstacleCoords != null)
