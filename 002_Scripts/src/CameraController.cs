@@ -27,7 +27,6 @@ public class CameraController : MonoBehaviour
     public void PositionCamera()
     {
         float size = _mapGenerator.mapSize.y;
-        var position = new Vector3(0, size / 10 * OffsetY, size / 10 * OffsetZ);
-        _camera.transform.position = position;
+        _camera.transform.position = new Vector3(0, size / 10 * OffsetY, size / 10 * OffsetZ);
     }
 }

@@ -355,10 +355,9 @@ public class MapGenerator : MonoBehaviour
     private Vector3 CoordToPosition(int x, int y)
     {
         // Centres the map on the origin: with width 10 and tile size 1, column 0 sits at x = -4.5.
-        var position = new Vector3(-mapSize.x / 2 + _tileSize / 2 + x,
+        return new Vector3(-mapSize.x / 2 + _tileSize / 2 + x,
             0,
             -mapSize.y / 2 + _tileSize / 2 + y);
-        return position;
     }
 
     /// <summary>
